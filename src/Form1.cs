@@ -8,7 +8,7 @@ namespace wsq_demo
 {
 	public class Form1 : System.Windows.Forms.Form
 	{
-		private WSQImageLibraryNativeMethods WSQ_library_native_methods;
+		private WSQImageLibraryNativeMethodsMono32 WSQ_library_native_methods;
 
 		private System.Windows.Forms.Button buttonOpen;
 		private System.Windows.Forms.Button buttonSave;
@@ -66,7 +66,7 @@ namespace wsq_demo
 		public Form1()
 		{
 			InitializeComponent();
-			WSQ_library_native_methods = new WSQImageLibraryNativeMethods();
+			WSQ_library_native_methods = new WSQImageLibraryNativeMethodsMono32();
 		}
 
 		protected override void Dispose( bool disposing )
@@ -216,6 +216,8 @@ namespace wsq_demo
 		[STAThread]
 		static void Main() 
 		{
+			// The wrapper reports every failure in a GTK# dialog, which needs GTK# initialised.
+			Gtk.Application.Init();
 			Application.Run(new Form1());
 		}
 
@@ -228,7 +230,7 @@ namespace wsq_demo
 
 			if(dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
-				bp = WSQ_library_native_methods.CreateBMPFromFile(dlg.FileName);
+				bp = WSQ_library_native_methods.pCreateBMPFromFile(dlg.FileName);
 				// FromHbitmap builds a managed Bitmap from the GDI handle that the library
 				// returned.
 				b = System.Drawing.Image.FromHbitmap(bp);
@@ -261,7 +263,7 @@ namespace wsq_demo
 				IntPtr hbmp = b1.GetHbitmap();
 				// FilterIndex is 1-based and goes straight to the library as the file type, so
 				// reordering the filter entries changes the format that gets written.
-				WSQ_library_native_methods.SaveBMPToFile(hbmp, dlg.FileName, dlg.FilterIndex);
+				WSQ_library_native_methods.pSaveBMPToFile(hbmp, dlg.FileName, dlg.FilterIndex);
 			}
 		}
 
@@ -292,14 +294,14 @@ namespace wsq_demo
 
 				// decompress WSQ memory stream
 				// uncompressed image byte raster is stored to memory stream "output_data_stream"
-				WSQ_library_native_methods.WSQ_decode_stream(
+				WSQ_library_native_methods.pWSQ_decode_stream(
 					input_data_stream, (int) (file_length),
 					out output_data_stream,
 					out width, out height, out ppi, out comment_text
 				);
 
 				// convert original WSQ memory stream to BMP format
-				bp = WSQ_library_native_methods.CreateBMPFromWSQByteArray(input_data_stream, (int)file_length);
+				bp = WSQ_library_native_methods.pCreateBMPFromWSQByteArray(input_data_stream, (int)file_length);
 
 				// show converted image
 				b = System.Drawing.Image.FromHbitmap(bp);
@@ -359,7 +361,7 @@ namespace wsq_demo
 				// compress 8-bit memory stream input_data_stream2 (width x height raster, 1 byte = 1 pixel)
 				// and store compressed stream to byte array output_data_stream2, and stream length to len
 				int len;
-				WSQ_library_native_methods.WSQ_encode_stream(
+				WSQ_library_native_methods.pWSQ_encode_stream(
 					input_data_stream2, width, height, bitrate, ppi, comment_text,
 					out output_data_stream2, out len
 				);
@@ -379,7 +381,7 @@ namespace wsq_demo
 
 		private void buttonGenerateSerialNumber_Click(object sender, System.EventArgs e)
 		{
-			string generated_serial_number = _GenerateSerialNumber();
+			string generated_serial_number = Marshal.PtrToStringAnsi(WSQ_library_native_methods.pGenerateWSQLibrarySerialNumber());
 			this.textBoxSerialNumber.Text = generated_serial_number;
 
 			// The authorization code field and the Unlock button appear only after a serial number
@@ -391,7 +393,7 @@ namespace wsq_demo
 
 		private void buttonUnlockProgram_Click(object sender, System.EventArgs e)
 		{
-			Int32 result = _UnlockWSQLibrary(textBoxAuthorizationCode.Text);
+			Int32 result = WSQ_library_native_methods.pUnlockWSQLibrary(textBoxAuthorizationCode.Text);
 			// Only a return value of 1 counts as success. Any other value is reported as an
 			// invalid code.
 			if(result == 1)

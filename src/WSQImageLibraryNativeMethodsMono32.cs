@@ -152,6 +152,17 @@ namespace wsq_demo
 
 		private System.Text.UTF8Encoding utf8 = new System.Text.UTF8Encoding();
 
+		/// <summary>
+		/// The library reads strings as C strings, so the UTF-8 bytes get a terminating zero;
+		/// a null string throws ArgumentNullException, as GetBytes does.
+		/// </summary>
+		private byte[] GetCStringBytes(string s)
+		{
+			byte[] bytes = new byte[utf8.GetByteCount(s) + 1];
+			utf8.GetBytes(s, 0, s.Length, bytes, 0);
+			return bytes;
+		}
+
 		//==============================================================================
 
 		public WSQImageLibraryNativeMethodsMono32()
@@ -193,8 +204,8 @@ namespace wsq_demo
 
 			try
 			{
-				// Strings go to the library as UTF-8 bytes. GetBytes adds no terminating zero.
-				exit_code = UnlockWSQLibrary(utf8.GetBytes(unlock_code_string));
+				// Strings go to the library as UTF-8 bytes with a terminating zero.
+				exit_code = UnlockWSQLibrary(GetCStringBytes(unlock_code_string));
 			}
 			catch(Exception ex)
 			{
@@ -288,7 +299,7 @@ namespace wsq_demo
 			
 			try
 			{
-				bitmap_ptr = CreateBMPFromFile(utf8.GetBytes(FileName));
+				bitmap_ptr = CreateBMPFromFile(GetCStringBytes(FileName));
 			}
 			catch(Exception ex)
 			{
@@ -370,7 +381,7 @@ namespace wsq_demo
 			try
 			{
 				exit_code = SaveBMPToFile(Bitmap, 
-					utf8.GetBytes(FileName),
+					GetCStringBytes(FileName),
 					FileType);
 			}
 			catch(Exception ex)
@@ -547,11 +558,11 @@ namespace wsq_demo
 			
 			try
 			{
-				// commentText must not be null, since GetBytes throws on null and the dialog then
-				// reports it as an encode failure.
+				// commentText must not be null, since GetCStringBytes throws on null and the dialog
+				// then reports it as an encode failure.
 				exit_code = WSQ_encode_stream(
 					inputBuffer, width, height, bitrate, 
-					ppi, utf8.GetBytes(commentText), 
+					ppi, GetCStringBytes(commentText), 
 					out wsq_compressed_byte_array_ptr,
 					out output_compressed_byte_array_length);
 				
