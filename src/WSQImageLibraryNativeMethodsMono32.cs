@@ -54,8 +54,8 @@ namespace wsq_demo
 		static extern IntPtr CreateBMPFromFile(byte[] lpszFileName);
 
 		/// <summary>
-		/// Shared by the three bitmap-creating methods, so a failed call returns whatever bitmap an
-		/// earlier call left here.
+		/// Shared by the three bitmap-creating methods; a failed call sets it to zero, so the caller
+		/// never gets a bitmap that an earlier call left here.
 		/// </summary>
 		static IntPtr bitmap_ptr = IntPtr.Zero;
 		
@@ -251,7 +251,7 @@ namespace wsq_demo
 			try
 			{
 				exit_code = ReadImageFromFile(
-					utf8.GetBytes(FileName), 
+					GetCStringBytes(FileName), 
 					out width, 
 					out height, 
 					out imageData_byte_array_ptr);
@@ -303,6 +303,7 @@ namespace wsq_demo
 			}
 			catch(Exception ex)
 			{
+				bitmap_ptr = IntPtr.Zero;
 				message_box_dialog = new Gtk.MessageDialog
 					(null, DialogFlags.DestroyWithParent, MessageType.Info, 
 					 	ButtonsType.Close, "CreateBMPFromFile Exception: " + HttpUtility.HtmlEncode(ex.Message));
@@ -335,7 +336,7 @@ namespace wsq_demo
 			
 			try
 			{
-				exit_code = SaveImageToFile(utf8.GetBytes(FileName),
+				exit_code = SaveImageToFile(GetCStringBytes(FileName),
 					FileType,
 					image_width, 
 					image_height, 
@@ -414,6 +415,7 @@ namespace wsq_demo
 			}
 			catch(Exception ex)
 			{
+				bitmap_ptr = IntPtr.Zero;
 				message_box_dialog = new Gtk.MessageDialog
 					(null, DialogFlags.DestroyWithParent, MessageType.Info, 
 					 	ButtonsType.Close, "CreateBMPFromWSQByteArray Exception: " + HttpUtility.HtmlEncode(ex.Message));
@@ -450,7 +452,7 @@ namespace wsq_demo
 				exit_code = SaveWSQByteArrayToImageFile(
 					input_wsq_compressed_byte_array, 
 					input_wsq_compressed_byte_array_length,
-					utf8.GetBytes(FileName),
+					GetCStringBytes(FileName),
 					FileType);
 				
 			}
@@ -603,6 +605,7 @@ namespace wsq_demo
 			}
 			catch(Exception ex)
 			{
+				bitmap_ptr = IntPtr.Zero;
 				message_box_dialog = new Gtk.MessageDialog
 					(null, DialogFlags.DestroyWithParent, MessageType.Info, 
 					 	ButtonsType.Close, "ConvertHBITMAPtoGrayScale256 Exception: " + HttpUtility.HtmlEncode(ex.Message));
@@ -637,7 +640,7 @@ namespace wsq_demo
 			try
 			{
 				exit_code = SaveHBITMAPtoFileAsGrayScale256BMP(Bitmap, 
-					utf8.GetBytes(FileName));
+					GetCStringBytes(FileName));
 			}
 			catch(Exception ex)
 			{

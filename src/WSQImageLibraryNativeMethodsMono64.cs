@@ -29,8 +29,8 @@ namespace wsq_demo
         private static MessageDialog message_box_dialog;
 
         /// <summary>
-        /// All imports use Cdecl and pass file names as UTF-8 byte arrays from the utf8 field
-        /// rather than as marshalled strings. GetBytes adds no terminating zero byte.
+        /// All imports use Cdecl and pass file names as UTF-8 byte arrays with a terminating zero,
+        /// from GetCStringBytes, rather than as marshalled strings.
         /// </summary>
         [DllImport("libWSQ_library64.so", SetLastError = false, CharSet = CharSet.Ansi, ExactSpelling = false, CallingConvention = CallingConvention.Cdecl)]
         private static extern IntPtr GenerateSerialNumber();
@@ -53,7 +53,7 @@ namespace wsq_demo
             [In][MarshalAs(UnmanagedType.I8)] long image_height, [In]byte[] input_image);
 
         [DllImport("libWSQ_library64.so", SetLastError = false, CharSet = CharSet.Ansi, ExactSpelling = false, CallingConvention = CallingConvention.Cdecl)]
-        private static extern int SaveBMPToFile(IntPtr hBitmap, byte[] filename, [MarshalAs(UnmanagedType.I8)] int filetype);
+        private static extern int SaveBMPToFile(IntPtr hBitmap, byte[] filename, [MarshalAs(UnmanagedType.I8)] long filetype);
 
         [DllImport("libWSQ_library64.so", SetLastError = false, CharSet = CharSet.Ansi, ExactSpelling = false, CallingConvention = CallingConvention.Cdecl)]
         private static extern IntPtr CreateBMPFromWSQByteArray([In]byte[] input_wsq_compressed_byte_array, [In][MarshalAs(UnmanagedType.I8)] long input_wsq_compressed_byte_array_length);
@@ -63,7 +63,7 @@ namespace wsq_demo
             byte[] filename, [MarshalAs(UnmanagedType.I8)] long filetype);
 
         [DllImport("libWSQ_library64.so", SetLastError = false, CharSet = CharSet.Ansi, ExactSpelling = false, CallingConvention = CallingConvention.Cdecl)]
-        private static extern void SetShowFilePropertiesDialog([MarshalAs(UnmanagedType.I8)] int file_properties_dialog);
+        private static extern void SetShowFilePropertiesDialog([MarshalAs(UnmanagedType.I8)] long file_properties_dialog);
 
         [DllImport("libWSQ_library64.so", SetLastError = false, CharSet = CharSet.Ansi, ExactSpelling = false, CallingConvention = CallingConvention.Cdecl)]
         private static extern int WSQ_decode_stream([In]byte[] input_wsq_compressed_byte_array, [In][MarshalAs(UnmanagedType.I8)] long input_wsq_compressed_byte_array_length,
@@ -82,6 +82,17 @@ namespace wsq_demo
         private static extern int SaveHBITMAPtoFileAsGrayScale256BMP(IntPtr hBitmap, byte[] filename);
 
         private UTF8Encoding utf8 = new UTF8Encoding();
+
+        /// <summary>
+        /// The library reads strings as C strings, so the UTF-8 bytes get a terminating zero;
+        /// a null string throws ArgumentNullException, as GetBytes does.
+        /// </summary>
+        private byte[] GetCStringBytes(string s)
+        {
+            byte[] bytes = new byte[utf8.GetByteCount(s) + 1];
+            utf8.GetBytes(s, 0, s.Length, bytes, 0);
+            return bytes;
+        }
 		
 		public WSQImageLibraryNativeMethodsMono64()
 		{
@@ -120,7 +131,7 @@ namespace wsq_demo
 
             try
             {
-                ret_code = UnlockWSQLibrary(utf8.GetBytes(unlock_code_string));
+                ret_code = UnlockWSQLibrary(GetCStringBytes(unlock_code_string));
             }
             catch (Exception exc)
             {
@@ -156,7 +167,7 @@ namespace wsq_demo
 
             try
             {
-                ret_code = ReadImageFromFile(utf8.GetBytes(FileName), out width, out height, out imageData_byte_array_ptr);
+                ret_code = ReadImageFromFile(GetCStringBytes(FileName), out width, out height, out imageData_byte_array_ptr);
                 // Three bytes per pixel, so the byte count is width * height * 3. For example, 500
                 // x 400 gives 600000. The product is cast to int, so a size above int.MaxValue
                 // wraps instead of failing, and Marshal.Copy then throws into the catch below.
@@ -194,17 +205,17 @@ namespace wsq_demo
 
             try
             {
-                bitmap_ptr = CreateBMPFromFile(utf8.GetBytes(FileName));
+                bitmap_ptr = CreateBMPFromFile(GetCStringBytes(FileName));
             }
             catch (Exception exc)
             {
+                bitmap_ptr = IntPtr.Zero;
                 message_box_dialog = new MessageDialog(null, DialogFlags.DestroyWithParent, MessageType.Error, ButtonsType.Ok, "CreateBMPFromFile Exception: " + HttpUtility.HtmlEncode(exc.Message));
                 message_box_dialog.Run();
                 message_box_dialog.Destroy();
             }
 
-            // If the native call throws, the value returned is whatever bitmap_ptr held from an
-            // earlier call, not IntPtr.Zero.
+            // If the native call throws, IntPtr.Zero is returned, not a bitmap from an earlier call.
             return bitmap_ptr;
         }
 
@@ -223,7 +234,7 @@ namespace wsq_demo
 
             try
             {
-                buf_length = SaveImageToFile(utf8.GetBytes(FileName), FileType, image_width, image_height, input_image);
+                buf_length = SaveImageToFile(GetCStringBytes(FileName), FileType, image_width, image_height, input_image);
             }
             catch (Exception exc)
             {
@@ -255,7 +266,7 @@ namespace wsq_demo
 
             try
             {
-                buffer_length = SaveBMPToFile(Bitmap, utf8.GetBytes(FileName), FileType);
+                buffer_length = SaveBMPToFile(Bitmap, GetCStringBytes(FileName), FileType);
             }
             catch (Exception exc)
             {
@@ -277,13 +288,13 @@ namespace wsq_demo
             }
             catch (Exception exc)
             {
+                bitmap_ptr = IntPtr.Zero;
                 message_box_dialog = new MessageDialog(null, DialogFlags.DestroyWithParent, MessageType.Error, ButtonsType.Ok, "CreateBMPFromWSQByteArray Exception: " + HttpUtility.HtmlEncode(exc.Message));
                 message_box_dialog.Run();
                 message_box_dialog.Destroy();
             }
 
-            // On an exception this returns the previous static bitmap_ptr, which may belong to an
-            // earlier call.
+            // On an exception this returns IntPtr.Zero.
             return bitmap_ptr;
         }
 		/// <summary>
@@ -305,7 +316,7 @@ namespace wsq_demo
 
             try
             {
-                buf_length = SaveWSQByteArrayToImageFile(input_wsq_compressed_byte_array, input_wsq_compressed_byte_array_length, utf8.GetBytes(FileName), FileType);
+                buf_length = SaveWSQByteArrayToImageFile(input_wsq_compressed_byte_array, input_wsq_compressed_byte_array_length, GetCStringBytes(FileName), FileType);
             }
             catch (Exception exc)
             {
@@ -391,9 +402,9 @@ namespace wsq_demo
 
             try
             {
-                // A null commentText makes GetBytes throw ArgumentNullException before the native
-                // call. The catch then shows it in the dialog and -1 is returned.
-                ret_code = WSQ_encode_stream(inputBuffer, width, height, bitrate, ppi, utf8.GetBytes(commentText), out wsq_compressed_byte_array_ptr,
+                // A null commentText makes GetCStringBytes throw ArgumentNullException before the
+                // native call. The catch then shows it in the dialog and -1 is returned.
+                ret_code = WSQ_encode_stream(inputBuffer, width, height, bitrate, ppi, GetCStringBytes(commentText), out wsq_compressed_byte_array_ptr,
                     out output_compressed_byte_array_length);
 
                 // A zero length is raised as an exception on purpose. That routes it to the same
@@ -429,12 +440,13 @@ namespace wsq_demo
             }
             catch (Exception exc)
             {
+                bitmap_ptr = IntPtr.Zero;
                 message_box_dialog = new MessageDialog(null, DialogFlags.DestroyWithParent, MessageType.Error, ButtonsType.Ok, "ConvertHBITMAPtoGrayScale256 Exception: " + HttpUtility.HtmlEncode(exc.Message));
                 message_box_dialog.Run();
                 message_box_dialog.Destroy();
             }
 
-            // On an exception the stale shared bitmap_ptr is returned.
+            // On an exception IntPtr.Zero is returned.
             return bitmap_ptr;
         }
 		/// <summary>
@@ -460,7 +472,7 @@ namespace wsq_demo
 
             try
             {
-                buffer_length = SaveHBITMAPtoFileAsGrayScale256BMP(Bitmap, utf8.GetBytes(FileName));
+                buffer_length = SaveHBITMAPtoFileAsGrayScale256BMP(Bitmap, GetCStringBytes(FileName));
             }
             catch (Exception exc)
             {
