@@ -342,19 +342,19 @@ namespace wsq_demo
 				input_data_stream2 = new byte[width*height];
 				// Assumes output_data_stream holds exactly width*height bytes, one byte per pixel,
 				// row by row, as left by the last decode.
-				int num, num2, num3, num4, j, i;
+				int source_row, target_row, source_index, target_index, j, i;
 				// Maps each pixel (j, i) to (height-j-1, width-i-1), which turns the image by 180
 				// degrees. For example, with width 4 and height 3, source index 1 (row 0, col 1)
 				// lands at 8 + 2 = 10 (row 2, col 2).
 				for(j=0; j<height; j++)
 				{
-				    num = width * j;
-					num2 = width * (height - j - 1);
+				    source_row = width * j;
+					target_row = width * (height - j - 1);
 					for(i=0; i<width; i++)
 					{
-						num3 = num + i;
-						num4 = num2 + (width-i-1);
-						input_data_stream2[num4] = output_data_stream[num3];
+						source_index = source_row + i;
+						target_index = target_row + (width-i-1);
+						input_data_stream2[target_index] = output_data_stream[source_index];
 					}
 				}
 
@@ -368,10 +368,10 @@ namespace wsq_demo
 
 				// FileMode.Create replaces any file that already exists at this path.
 				System.IO.FileStream  fs = new System.IO.FileStream(dlg.FileName, System.IO.FileMode.Create);
-				System.IO.BinaryWriter br = new System.IO.BinaryWriter(fs);
+				System.IO.BinaryWriter bw = new System.IO.BinaryWriter(fs);
 
-				br.Write(output_data_stream2);
-				br.Close();
+				bw.Write(output_data_stream2);
+				bw.Close();
 				fs.Close();
 
 				// user helper
