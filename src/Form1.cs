@@ -235,11 +235,9 @@ namespace wsq_demo
 				// returned.
 				b = System.Drawing.Image.FromHbitmap(bp);
 				picture.Image = b;
-				int Height = picture.Image.Height;
-				int Width  = picture.Image.Width;
 				// Moves the box to the form's corner and sizes it to the image, so the image shows
 				// at 1:1.
-				picture.SetBounds(0, 0, Width, Height);
+				picture.SetBounds(0, 0, picture.Image.Width, picture.Image.Height);
 
 				this.buttonSave.Enabled = true;
 			}
@@ -308,9 +306,7 @@ namespace wsq_demo
 				// The raw raster from the decode is kept for the compress step. The picture shown
 				// is built separately from the compressed bytes.
 				picture.Image = b;
-				int Height = picture.Image.Height;
-				int Width  = picture.Image.Width;
-				picture.SetBounds(0, 0, Width, Height);
+				picture.SetBounds(0, 0, picture.Image.Width, picture.Image.Height);
 
 				// user helper
 				MessageBox.Show("WSQ file was loaded into memory stream and decompressed into another memory stream.\nNow please press button \"stream -> WSQ\" to compress memory stream and save it to file.\nWSQ compressed byte array was converted to HBITMAP for showing on screen.");
