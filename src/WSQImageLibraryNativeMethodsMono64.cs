@@ -221,7 +221,7 @@ namespace wsq_demo
 
         public int pSaveImageToFile(string FileName, [In] long FileType, [In]long image_width, [In]long image_height, [In]byte[] input_image)
         {
-            int buf_length = -1;
+            int ret_code = -1;
 
             if (FileName == null)
             {
@@ -234,7 +234,7 @@ namespace wsq_demo
 
             try
             {
-                buf_length = SaveImageToFile(GetCStringBytes(FileName), FileType, image_width, image_height, input_image);
+                ret_code = SaveImageToFile(GetCStringBytes(FileName), FileType, image_width, image_height, input_image);
             }
             catch (Exception exc)
             {
@@ -243,12 +243,12 @@ namespace wsq_demo
                 message_box_dialog.Destroy();
             }
 
-            return buf_length;
+            return ret_code;
         }
 
         public int pSaveBMPToFile(IntPtr Bitmap, string FileName, int FileType)
         {
-            int buffer_length = -1;
+            int ret_code = -1;
 
             // IntPtr.Zero is rejected before the native save is called.
             if (Bitmap == IntPtr.Zero)
@@ -266,7 +266,7 @@ namespace wsq_demo
 
             try
             {
-                buffer_length = SaveBMPToFile(Bitmap, GetCStringBytes(FileName), FileType);
+                ret_code = SaveBMPToFile(Bitmap, GetCStringBytes(FileName), FileType);
             }
             catch (Exception exc)
             {
@@ -275,7 +275,7 @@ namespace wsq_demo
                 message_box_dialog.Destroy();
             }
 
-            return buffer_length;
+            return ret_code;
         }
 
         public IntPtr pCreateBMPFromWSQByteArray([In]byte[] input_wsq_compressed_byte_array, [In]long input_wsq_compressed_byte_array_length)
@@ -303,7 +303,7 @@ namespace wsq_demo
 		/// </summary>
         public int pSaveWSQByteArrayToImageFile([In]byte[] input_wsq_compressed_byte_array, [In]long input_wsq_compressed_byte_array_length, string FileName, long FileType)
         {
-            int buf_length = -1;
+            int ret_code = -1;
 
             if (FileName == null)
             {
@@ -316,7 +316,7 @@ namespace wsq_demo
 
             try
             {
-                buf_length = SaveWSQByteArrayToImageFile(input_wsq_compressed_byte_array, input_wsq_compressed_byte_array_length, GetCStringBytes(FileName), FileType);
+                ret_code = SaveWSQByteArrayToImageFile(input_wsq_compressed_byte_array, input_wsq_compressed_byte_array_length, GetCStringBytes(FileName), FileType);
             }
             catch (Exception exc)
             {
@@ -325,7 +325,7 @@ namespace wsq_demo
                 message_box_dialog.Destroy();
             }
 
-            return buf_length;
+            return ret_code;
         }
 		/// <summary>
 		/// Shows/Hides a pop-up message box for informational and error messages.
@@ -454,7 +454,7 @@ namespace wsq_demo
 		/// </summary>
         public int pSaveHBITMAPtoFileAsGrayScale256BMP(IntPtr Bitmap, String FileName)
         {
-            int buffer_length = -1;
+            int ret_code = -1;
 
             // This is checked first, so a zero handle is reported before any file name problem.
             if (Bitmap == IntPtr.Zero)
@@ -472,7 +472,7 @@ namespace wsq_demo
 
             try
             {
-                buffer_length = SaveHBITMAPtoFileAsGrayScale256BMP(Bitmap, GetCStringBytes(FileName));
+                ret_code = SaveHBITMAPtoFileAsGrayScale256BMP(Bitmap, GetCStringBytes(FileName));
             }
             catch (Exception exc)
             {
@@ -481,7 +481,7 @@ namespace wsq_demo
                 message_box_dialog.Destroy();
             }
 
-            return buffer_length;
+            return ret_code;
         }
 		#endregion //Public Methods
     }
