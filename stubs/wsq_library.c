@@ -1,6 +1,6 @@
 /*
  * Stand-in for the native WSQ imaging library libWSQ_library.so, which cannot be had here.
- * It holds only the members that the program's jobs call, with the signatures that
+ * It holds only the members that the program calls, with the signatures that
  * WSQImageLibraryNativeMethodsMono32 imports (Cdecl, 32-bit int, strings as C strings).
  *
  * - Bitmaps: under Mono an HBITMAP is a libgdiplus GpBitmap*; the ones made here are 32-bit ARGB.
@@ -123,7 +123,7 @@ static int wsq_parse(const unsigned char *in, int length, int *width, int *heigh
 	const unsigned char *end;
 	uint32_t w, h;
 
-	if (in == NULL || length <= WSQ_HEADER || memcmp(in, wsq_tag, 4) != 0)
+	if (in == NULL || length <= WSQ_HEADER || memcmp(in, wsq_tag, sizeof wsq_tag) != 0)
 		return -1;
 	w = get32(in + 4);
 	h = get32(in + 8);
@@ -147,7 +147,7 @@ static unsigned char *wsq_build(const unsigned char *raster, int width, int heig
 
 	if (WSQ_HEADER + comment_size + raster_size > INT_MAX || (out = malloc(WSQ_HEADER + comment_size + raster_size)) == NULL)
 		return NULL;
-	memcpy(out, wsq_tag, 4);
+	memcpy(out, wsq_tag, sizeof wsq_tag);
 	put32(out + 4, (uint32_t)width);
 	put32(out + 8, (uint32_t)height);
 	put32(out + 12, (uint32_t)ppi);
@@ -247,7 +247,7 @@ void *CreateBMPFromFile(const char *name)
 	length = ftell(file);
 	rewind(file);
 	bytes = length > 0 && length <= INT_MAX ? malloc(length) : NULL;
-	if (bytes != NULL && fread(bytes, 1, length, file) == (size_t)length && length > 4 && memcmp(bytes, wsq_tag, 4) == 0)
+	if (bytes != NULL && fread(bytes, 1, length, file) == (size_t)length && length > 4 && memcmp(bytes, wsq_tag, sizeof wsq_tag) == 0)
 		bitmap = CreateBMPFromWSQByteArray(bytes, (int)length);
 	fclose(file);
 	free(bytes);
