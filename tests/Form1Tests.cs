@@ -9,7 +9,7 @@ using Xunit;
 namespace wsq_demo.Tests
 {
 	/// <summary>
-	/// The jobs through Form1 and its wrapper as the program joins them. No test may reach a
+	/// Form1 and its wrapper, as the program joins them, on images made here. No test may reach a
 	/// wrapper catch block: its modal GTK dialog would hang the run.
 	/// </summary>
 	public class Form1Tests : IDisposable
